@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.UI;
 
-public class AutoLink : System.Web.UI.Page
+public partial class AutoLink : System.Web.UI.Page
 {
     mod_Link link = new mod_Link();
     const int COLs = 8;
@@ -112,11 +112,11 @@ public class AutoLink : System.Web.UI.Page
         {
             if (listData[i].iLinkType == 0)
             {
-                links += String.Format("<a href=\"{0}\" target=\"_blank\" title=\"{1}\">{2}</a>", listData[i].sLinkURL, listData[i].sLinkDesc, listData[i].sLinkName);
+                links += String.Format("<a href=\"{0}\" target=\"_blank\" title=\"{1}\">{2}</a>", EncodeURL(listData[i].sLinkURL), EncodeText(listData[i].sLinkDesc), EncodeText(listData[i].sLinkName));
             }
             else
             {
-                links += String.Format("<a href=\"{0}\" target=\"_blank\" title=\"{1}\"><img src=\"{2}\" width=\"88\" height=\"31\" border=\"0\" /></a>", listData[i].sLinkURL, listData[i].sLinkDesc, listData[i].sLinkLogo);
+                links += String.Format("<a href=\"{0}\" target=\"_blank\" title=\"{1}\"><img src=\"{2}\" width=\"88\" height=\"31\" border=\"0\" /></a>", EncodeURL(listData[i].sLinkURL), EncodeText(listData[i].sLinkDesc), EncodeText(listData[i].sLinkLogo));
             }
             if (listData[i].iLinkCommend > 0)
             {
@@ -133,11 +133,11 @@ public class AutoLink : System.Web.UI.Page
         string tdString = "";
         if (one.iLinkType == 0)
         {
-            tdString = String.Format("<td width=\"88\" height=\"33\" align=\"center\" valign=\"middle\" class=\"td01\"><div align=\"center\"><a href=\"{0}\" target=\"_blank\" title=\"{1}\">{2}</a></div>", one.sLinkURL, one.sLinkDesc, one.sLinkName);
+            tdString = String.Format("<td width=\"88\" height=\"33\" align=\"center\" valign=\"middle\" class=\"td01\"><div align=\"center\"><a href=\"{0}\" target=\"_blank\" title=\"{1}\">{2}</a></div>", EncodeURL(one.sLinkURL), EncodeText(one.sLinkDesc), EncodeText(one.sLinkName));
         }
         else
         {
-            tdString = String.Format("<td width=\"88\" height=\"33\" align=\"center\" valign=\"middle\" class=\"td01\"><div align=\"center\"><a href=\"{0}\" target=\"_blank\" title=\"{1}\"><img src=\"{2}\" width=\"88\" height=\"31\" border=\"0\" /></a></div>", one.sLinkURL, one.sLinkDesc, one.sLinkLogo);
+            tdString = String.Format("<td width=\"88\" height=\"33\" align=\"center\" valign=\"middle\" class=\"td01\"><div align=\"center\"><a href=\"{0}\" target=\"_blank\" title=\"{1}\"><img src=\"{2}\" width=\"88\" height=\"31\" border=\"0\" /></a></div>", EncodeURL(one.sLinkURL), EncodeText(one.sLinkDesc), EncodeText(one.sLinkLogo));
         }
         if (one.iLinkCommend > 0)
         {

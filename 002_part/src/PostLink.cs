@@ -26,12 +26,12 @@ public class PostLink : System.Web.UI.Page
         one.sLinkName = cls_Utility.checkString(Request.Form["lnkname"]);
         if (one.sLinkName == "") 
         {
-            errString = "请先输入贵站的名称！\n";
+            errString += "请先输入贵站的名称！\n";
         }
         one.sLinkURL = cls_Utility.checkString(Request.Form["lnkurl"]);
         if (one.sLinkURL == "")
         {
-            errString = "请先输入贵站的网址！\n";
+            errString += "请先输入贵站的网址！\n";
         }
         if (!one.sLinkURL.StartsWith("http://", StringComparison.Ordinal)) 
         {
@@ -47,7 +47,7 @@ public class PostLink : System.Web.UI.Page
 
         if (one.sLinkTarget == "")
         {
-            errString = "请先输入链接我站的页面！";
+            errString += "请先输入链接我站的页面！";
         }
         if (errString != "") 
         {
