@@ -37,7 +37,6 @@ public class PostLink : System.Web.UI.Page
         {
             one.sLinkURL = "http://" + one.sLinkURL;
         }
-        one.sLinkDomain = link.getDomainFromURL(one.sLinkURL);
         one.sLinkLogo = cls_Utility.checkString(Request.Form["lnklogo"]);
         one.iLinkType = cls_Utility.StrToInt(Request.Form["lnktype"], 0);
         one.iLinkClassID = cls_Utility.StrToInt(Request.Form["lnkclass"], 1);
@@ -54,6 +53,7 @@ public class PostLink : System.Web.UI.Page
             ShowError();
             return;
         }
+        one.sLinkDomain = link.getDomainFromURL(one.sLinkURL);
         if (one.sLinkDomain != link.getDomainFromURL(one.sLinkTarget))
         {
             errString = "申请域名和链接我站的域名不一致，请重新输入！";
