@@ -59,6 +59,7 @@ public class mod_Link
         StreamReader reader = new StreamReader(spage, System.Text.Encoding.Default);
         StringBuilder sb = new StringBuilder();
         while (reader.Peek() != -1) sb.Append(reader.ReadLine() + "\r\n");
+        rep.Close();
         return sb.ToString();
     }
 
