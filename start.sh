@@ -34,5 +34,5 @@ stop() {
 }
 trap stop INT TERM
 echo "site: http://127.0.0.1:$PORT/AutoLink.aspx"
-wait -n
+wait -n || true
 stop
