@@ -76,7 +76,7 @@ public class OleDbCommand
     }
 
     // 把 SELECT TOP n 改为同一个 SELECT 末尾的 LIMIT n，括号中的子查询也一样
-    public static string ConvertTop(string sql)
+    static string ConvertTop(string sql)
     {
         MatchCollection m = Regex.Matches(sql, @"SELECT\s+TOP\s+(\d+)\s+", RegexOptions.IgnoreCase);
         for (int i = m.Count - 1; i >= 0; i--)
