@@ -46,6 +46,7 @@ public class SiteTests
         Assert.Contains("成功了", s);
         Assert.Contains("<li>贵站已经成功加入我站链接！", s);
         Assert.Contains(">好站</a>", new Browser().Get("AutoLink.aspx"));
+        Assert.Contains("该域名已经存在，请不要重复提交！", new Browser().Apply("好站", "HTTP://www.good.example/", "http://www.good.example/"));
     }
 
     [Theory]
@@ -142,6 +143,17 @@ public class SiteTests
         Assert.Contains("setDataRow(" + sID + ", '改过的链接'", b.Get("LinkAdminList.aspx"));
         Assert.Contains("恭喜您，链接信息删除成功！", b.Get("LinkAdminList.aspx?action=del&lid=" + sID));
         Assert.DoesNotContain("setDataRow(" + sID + ",", b.Get("LinkAdminList.aspx"));
+    }
+
+    [Fact]
+    public void Links_SecureAddressKeptAsGiven()
+    {
+        Browser b = Browser.SignedIn();
+        Assert.Contains("贵站已经成功加入我站链接！", b.SaveLink("", "安全一", "https://www.secure-one.example/", 1));
+        Assert.Contains("贵站已经成功加入我站链接！", b.SaveLink("", "安全二", "https://www.secure-two.example/", 1));
+        string sID = Regex.Match(b.Get("LinkAdminList.aspx"), @"setDataRow\((\d+), '安全二'").Groups[1].Value;
+        b.SaveLink(sID, "安全二", "HTTPS://www.secure-two.example/", 1);
+        Assert.Contains("name=\"lnkurl\" value=\"HTTPS://www.secure-two.example/\"", b.Get("LinkAdminList.aspx?action=mod&lid=" + sID));
     }
 
     [Fact]

@@ -67,8 +67,8 @@ public class mod_Link
     public string getDomainFromURL(string url)
     {
         int pos;
-        pos = url.IndexOf("http://");
-        if (pos >= 0) url = url.Substring(pos + 7);
+        pos = url.IndexOf("://");
+        if (pos >= 0) url = url.Substring(pos + 3);
         string[] arrURL = cls_Utility.SplitString(url, "/");
         return arrURL[0];
     }

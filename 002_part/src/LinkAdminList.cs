@@ -93,7 +93,8 @@ public class LinkAdminList : System.Web.UI.Page
                     ShowError("请先输入贵站的网址！");
                     return true;
                 }
-                if (!one.sLinkURL.StartsWith("http://", StringComparison.Ordinal))
+                if (!one.sLinkURL.StartsWith("http://", StringComparison.OrdinalIgnoreCase)
+                    && !one.sLinkURL.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
                 {
                     one.sLinkURL = "http://" + one.sLinkURL;
                 }
@@ -153,7 +154,8 @@ public class LinkAdminList : System.Web.UI.Page
                     ShowError("请先输入贵站的网址！");
                     return true;
                 }
-                if (!one.sLinkURL.StartsWith("http://", StringComparison.Ordinal))
+                if (!one.sLinkURL.StartsWith("http://", StringComparison.OrdinalIgnoreCase)
+                    && !one.sLinkURL.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
                 {
                     one.sLinkURL = "http://" + one.sLinkURL;
                 }

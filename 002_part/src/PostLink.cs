@@ -33,7 +33,8 @@ public class PostLink : System.Web.UI.Page
         {
             errString += "请先输入贵站的网址！\n";
         }
-        if (!one.sLinkURL.StartsWith("http://", StringComparison.Ordinal)) 
+        if (!one.sLinkURL.StartsWith("http://", StringComparison.OrdinalIgnoreCase)
+            && !one.sLinkURL.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
         {
             one.sLinkURL = "http://" + one.sLinkURL;
         }
