@@ -58,7 +58,8 @@ public class mod_Link
         Stream spage = rep.GetResponseStream();
         StreamReader reader = new StreamReader(spage, System.Text.Encoding.Default);
         StringBuilder sb = new StringBuilder();
-        while (reader.Peek() != -1) sb.Append(reader.ReadLine() + "\r\n");
+        string line;
+        while ((line = reader.ReadLine()) != null) sb.Append(line + "\r\n");
         rep.Close();
         return sb.ToString();
     }

@@ -77,7 +77,11 @@ public class WebStandIn
             byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + sStatus + "\r\nContent-Type: text/html; charset=utf-8\r\nContent-Length: "
                 + body.Length + "\r\nConnection: close\r\n\r\n");
             stream.Write(head, 0, head.Length);
-            stream.Write(body, 0, body.Length);
+            // 像网上较慢的服务器那样，页面的第一行先到，其余的稍后才到
+            int iFirst = Array.IndexOf(body, (byte)'\n') + 1;
+            stream.Write(body, 0, iFirst);
+            if (iFirst > 0) Thread.Sleep(100);
+            stream.Write(body, iFirst, body.Length - iFirst);
         }
     }
 
