@@ -80,7 +80,7 @@ public class WebStandIn
             // 像网上较慢的服务器那样，页面的第一行先到，其余的稍后才到
             int iFirst = Array.IndexOf(body, (byte)'\n') + 1;
             stream.Write(body, 0, iFirst);
-            if (iFirst > 0) Thread.Sleep(100);
+            if (iFirst > 0 && iFirst < body.Length) Thread.Sleep(100);
             stream.Write(body, iFirst, body.Length - iFirst);
         }
     }
