@@ -28,7 +28,7 @@ public class LinkAdminClass : System.Web.UI.Page
         setLinkClassData();
 
         HTMLs = link.getPageParts("\\App_Data\\1.html");
-        string strHTML = HTMLs[5].Replace("{$ClassLoopList}", getLinkLoopList());
+        string strHTML = HTMLs[5].Replace("{$ClassLoopList}", getClassLoopList());
         Response.Write(strHTML);
     }
 
@@ -110,7 +110,7 @@ public class LinkAdminClass : System.Web.UI.Page
         return true;
     }
 
-    private string getLinkLoopList()
+    private string getClassLoopList()
     {
         List<mod_LinkClass> listClass = link.getLinkClassList();
         string loopList = "<script>";

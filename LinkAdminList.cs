@@ -25,7 +25,7 @@ public class LinkAdminList : System.Web.UI.Page
         }
 
         // 分析参数
-        setLinkClassData();
+        setLinkData();
 
         HTMLs = link.getPageParts("\\App_Data\\1.html");
 
@@ -74,7 +74,7 @@ public class LinkAdminList : System.Web.UI.Page
         Response.Write(strHTML);
     }
 
-    private bool setLinkClassData()
+    private bool setLinkData()
     {
         int lInt;
         switch (Request["action"])
