@@ -38,7 +38,7 @@ public class cls_Utility
 		if(str==null) return false;
 		try
 		{
-			DateTime d=DateTime.Parse(str);
+			DateTime.Parse(str);
 			return true;
 		} catch
 		{

@@ -114,7 +114,7 @@ public class mod_Link
 
             return cmdObj.ExecuteReader(CommandBehavior.CloseConnection);
         }
-        catch (SystemException ex)
+        catch (SystemException)
         {
             return null;
         }
@@ -139,7 +139,7 @@ public class mod_Link
 
             return cmdObj.ExecuteNonQuery();
         }
-        catch (SystemException ex)
+        catch (SystemException)
         {
             return -1;
         }
@@ -166,7 +166,7 @@ public class mod_Link
             if(objValue==null) return 0;
             return (int)objValue;
         }
-	    catch(SystemException ex)
+	    catch(SystemException)
 	    {
 		    return 0;
 	    }
